@@ -86,6 +86,7 @@ public partial class Flower : Area2D
 
     public void Release()
     {
+        returning = true;
         Tween tween = CreateTween();
         tween.SetEase(Tween.EaseType.Out);
         tween.SetTrans(Tween.TransitionType.Expo);

@@ -151,8 +151,8 @@ public partial class Insect : Node2D
 		}
 		if(nearFlowers.Count > 0)
 		{
-			// MaxBy picks the farthest visible flower, not the nearest.
-			targetedFlower = nearFlowers.MaxBy(x => x.Position.DistanceTo(Position));
+			// MinBy picks the nearest visible flower.
+			targetedFlower = nearFlowers.MinBy(x => x.Position.DistanceTo(Position));
 		}
 	}
 
