@@ -141,7 +141,7 @@ namespace Godot
 			var leaving = freeQueue.Where(n => n.IsInsideTree()).Distinct().ToArray();
 			freeQueue.Clear();
 			foreach (var node in leaving) node.Leave();
-			UpdateAreas();
+			if (leaving.Length > 0) UpdateAreas();
 			foreach (var node in leaving.SelectMany(n => n.Subtree())) node.freed = true;
 		}
 
