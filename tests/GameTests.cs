@@ -29,7 +29,7 @@ public abstract class Play
 		for (int frame = 0; frame < seconds * 60 && !done(); frame++) Do("wait 0");
 	}
 
-	protected void MoveTo(Vector2 at) => Do($"move {at.X} {at.Y}");
+	protected void MoveTo(Vector2 at) => Do(FormattableString.Invariant($"move {at.X} {at.Y}"));
 
 	protected IEnumerable<Flower> Flowers(string group) => Garden.flowers.Cast<Flower>().Where(f => f != null && f.IsInGroup(group));
 
