@@ -43,7 +43,7 @@ public static class Game
 		Add(main, "Hand", hand);
 		Add(hand, "MouseSprayArea", new Area2D { Radius = 60 });
 
-		var glove = AddTool(main, hand, "Glove", new Glove { handOffset = Vector2.Zero }, 150);
+		AddTool(main, hand, "Glove", new Glove { handOffset = Vector2.Zero }, 150);
 		var can = AddTool(main, hand, "WateringCan", new WateringCan { droplet = new PackedScene(() => new Droplet { Texture = Blank("droplet") }) }, 300);
 		Add(can, "DropletSpawn", new Node2D(), 20, -20);
 		Add(can, "WateringTimer", NewTimer(WateringCan.time, true, false, can.WateringComplete));
