@@ -45,8 +45,6 @@ public partial class Garden : TileMapLayer
 
 	public void GrowRose()
 	{
-		// The count goes up even when no free tile is found and nothing spawns.
-		roseNumber++;
 		// Grow a flower on a random free location
 		Godot.Collections.Array<Vector2I> locs = new Godot.Collections.Array<Vector2I>();
 		// Roses only grow inside the block from (2,1) to (6,5), while dandelions may take any
@@ -64,6 +62,7 @@ public partial class Garden : TileMapLayer
 
 		if (locs.Count > 0)
 		{
+			roseNumber++;
 			Vector2I loc = locs[random.Next(locs.Count)];
 			Spawn(loc, ROSE);
 		}
@@ -71,7 +70,6 @@ public partial class Garden : TileMapLayer
 
 	public void GrowDandelion()
 	{
-		dandelionNumber++;
 		// Grow a flower on a random free location
 		Godot.Collections.Array<Vector2I> locs = new Godot.Collections.Array<Vector2I>();
 		for (int x = 0; x < width; x++)
@@ -87,6 +85,7 @@ public partial class Garden : TileMapLayer
 
 		if (locs.Count > 0)
 		{
+			dandelionNumber++;
 			Vector2I loc = locs[random.Next(locs.Count)];
 			Spawn(loc, DANDELION);
 		}

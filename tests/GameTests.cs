@@ -274,6 +274,11 @@ public class Rules : Play
 	[Fact]
 	public void MoreThanTenDandelionsStopRosesUntilTheCountDropsButNotAfterGameOver()
 	{
+		for (int x = 0; x < 9; x++)
+			for (int y = 0; y < 7; y++)
+				if (Garden.flowers[x, y] == null) SpawnWeed(x, y);
+		Do("wait 8.1");
+		Assert.Equal((0, 0), (Garden.dandelionNumber, Garden.roseNumber));
 		Garden.dandelionNumber = 12;
 		Garden.Recount(false);
 		Assert.Equal(0, TimeLeft(Garden, "GrowRoseTimer"));
