@@ -16,16 +16,16 @@ public partial class InsectSpawners : Node
 	=> Spawn(true);
 	public void Spawn(bool direction = true)
 	{
-		Insect _i = insect.Instantiate<Insect>();
-		_i.direction = direction;
-		Vector2 _p1, _p2;
+		Insect newInsect = insect.Instantiate<Insect>();
+		newInsect.direction = direction;
+		Vector2 startPoint, endPoint;
 		// The target lies 300 px past the opposite spawner's segment: right of it when direction
 		// is true, left otherwise.
-		if(direction) {_p1 = lSpawner.GetPoint(); _p2 = rSpawner.GetPoint() +  Vector2.Right * 300; }
-		else {_p1 = rSpawner.GetPoint(); _p2 = lSpawner.GetPoint() - Vector2.Right * 300; }
-		_i.Position = _p1;
-		_i.LookAt(_p2);
-		_i.endPoint = _p2;
-		GetParent().AddChild(_i);
+		if(direction) {startPoint = lSpawner.GetPoint(); endPoint = rSpawner.GetPoint() +  Vector2.Right * 300; }
+		else {startPoint = rSpawner.GetPoint(); endPoint = lSpawner.GetPoint() - Vector2.Right * 300; }
+		newInsect.Position = startPoint;
+		newInsect.LookAt(endPoint);
+		newInsect.endPoint = endPoint;
+		GetParent().AddChild(newInsect);
 	}
 }
