@@ -11,9 +11,8 @@ public partial class Glove : HandUtility
 		base._Input(@event);
 		if(activated)
 		{
-			if(@event is InputEventMouseButton)
+			if(@event is InputEventMouseButton e)
 			{
-				var e = (InputEventMouseButton)@event;
 				if(e.ButtonIndex == MouseButton.Left && e.Pressed)
 				{
 					// Every click action, even dropping into the bin or shop, requires the hand to

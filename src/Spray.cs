@@ -20,10 +20,8 @@ public partial class Spray : HandUtility
 
 		// Only left-button presses and releases count while activated. A release stops the attack
 		// timer.
-		if (activated && @event is InputEventMouseButton)
+		if (activated && @event is InputEventMouseButton mouseEvent)
 		{
-			InputEventMouseButton mouseEvent = (InputEventMouseButton)@event;
-
 			if (mouseEvent.ButtonIndex == MouseButton.Left)
 			{
 				if (mouseEvent.Pressed)
