@@ -139,7 +139,7 @@ public partial class Flower : Area2D
             }
             // Each sprite stage fills an equal share of growthLimit, advancing 0.1 before the
             // boundary. With 3 sprites and limit 5, stage 1 shows near 3.23 and stage 2 near 4.9.
-            if (textureNum < flowerBundle.numSprites - 1 && growth > growthLimit /(int)flowerBundle.numSprites * (textureNum + 2) - 0.1f)
+            if (textureNum < flowerBundle.numSprites - 1 && growth > growthLimit /flowerBundle.numSprites * (textureNum + 2) - 0.1f)
             {
                 textureNum++;
                 flowerSprite.Texture = flowerBundle.Sprites[textureNum];
